@@ -119,6 +119,7 @@ public class GameTests
     public void AnAsteroidSpawnsEveryFiveSecondsWhileAtMostOneExistsAndSpins()
     {
         StartGame();
+        Program.player.transform.position = new Vector3(40, 0, 40); // out of the asteroids' reach
         Program.Handle("310");
         Transform asteroid = Assert.Single(Tagged("Asteroid")).transform;
         Assert.InRange(asteroid.position.x, -30, 30);
