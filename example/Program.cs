@@ -116,8 +116,9 @@ public static class Program
         GameObject[] aliens = GameObject.FindGameObjectsWithTag("Alien");
         GameObject[] asteroids = GameObject.FindGameObjectsWithTag("Asteroid").OrderBy(a => Vector3.Distance(a.transform.position, at)).ToArray();
         string nearestAlien = aliens.Length == 0 ? "-" : aliens.Min(a => Vector3.Distance(a.transform.position, at)).ToString("0.00", CultureInfo.InvariantCulture);
-        string sound = asteroids.Select(a => a.GetComponent<AudioSource>()).Any(a => a.isPlaying) ? " sound: asteroid pick-up" : "";
-        asteroids.Select(a => a.GetComponent<AudioSource>()).ToList().ForEach(a => a.isPlaying = false);
+        List<AudioSource> sources = asteroids.Select(a => a.GetComponent<AudioSource>()).ToList();
+        string sound = sources.Any(a => a.isPlaying) ? " sound: asteroid pick-up" : "";
+        sources.ForEach(a => a.isPlaying = false);
         return status + FormattableString.Invariant(
             $" player={at} State={controller.anim.GetInteger("State")} health={controller.healthBar.fillAmount:0.00} \"{controller.pointsText.text}\" message=\"{messageText.text}\"")
             + FormattableString.Invariant($" runSpeed={controller.runSpeed:0.##} camera={cameraObject.transform.position} aliens={aliens.Length} nearest={nearestAlien}")

@@ -23,7 +23,7 @@ namespace UnityEngine
         // A fresh start of the program: no scene, time at 0.
         public static void Reset()
         {
-            objects.Clear();
+            objects.ToList().ForEach(Remove);
             coroutines.Clear();
             destroys.Clear();
             touching.Clear();
@@ -110,6 +110,8 @@ namespace UnityEngine
         {
             obj.destroyed = true;
             objects.Remove(obj);
+            awoken.ExceptWith(obj.components.OfType<MonoBehaviour>());
+            started.ExceptWith(obj.components.OfType<MonoBehaviour>());
             obj.transform.parent?.children.Remove(obj.transform);
             obj.transform.children.ToList().ForEach(child => Remove(child.gameObject));
         }
