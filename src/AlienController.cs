@@ -109,11 +109,11 @@ public class AlienController : MonoBehaviour
         if (currentHealth <= 0)
         {
             EnableRagdoll();
-            // Destroy is deferred to the end of the frame, so the collider and script lines below
-            // still run on a live object.
-            Destroy(gameObject);
+            // Destroy waits 3 seconds so the ragdoll death is seen; the attack stops at once.
+            Destroy(gameObject, 3f);
             GetComponent<BoxCollider>().enabled = false;
             GetComponent<AlienController>().enabled = false;
+            StopAllCoroutines();
         }
     }
 

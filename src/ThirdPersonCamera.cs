@@ -56,8 +56,8 @@ public class ThirdPersonCamera : MonoBehaviour
         if (Physics.SphereCast(rayOrigin, collisionRadius, offset, out hit, distance, collisionLayers))
         {
             // Backing off 0.1 keeps the sphere from resting on the hit surface; a hit closer than
-            // 0.1 makes the distance negative and the camera moves in front of the head.
-            adjustedDistance = hit.distance - 0.1f; // Move slightly in front of obstacle
+            // 0.1 leaves the camera at the head rather than in front of it.
+            adjustedDistance = Mathf.Max(hit.distance - 0.1f, 0f); // Move slightly in front of obstacle
         }
 
         adjustedPosition = rayOrigin + offset * adjustedDistance;

@@ -29,6 +29,7 @@ public class ThirdPersonController : MonoBehaviour
     public float runSpeed = 5;
     public float turnSmoothTime = 0.1f;
     private float turnSmoothVelocity;
+    private float activeSpeedBoost;
     private Vector3 direction;
 
     [Header("Jump")]
@@ -105,9 +106,9 @@ public class ThirdPersonController : MonoBehaviour
     void Update()
     {
 
-        // Attacks are read even when dead or mid-combo; each press while allowed advances the
+        // Attacks are read mid-combo but not after death; each press while allowed advances the
         // combo one state, and state 6 starts no further attack.
-        if (Input.GetKeyDown(KeyCode.E) && canNextAttack)
+        if (Input.GetKeyDown(KeyCode.E) && canNextAttack && !isDead)
         {
             if (anim.GetInteger("State") <= 2)
             {
@@ -327,12 +328,12 @@ public class ThirdPersonController : MonoBehaviour
                         IncreaseHealth(asteroidType.value);
                         break;
                     case "speedBoost":
-                        // Base speed is capped at 10 before the temporary boost adds half of the
-                        // new speed on top.
-                        runSpeed = Mathf.Min(runSpeed + asteroidType.value, 10f);
+                        // Base speed, without any active temporary boost, is capped at 10 before the
+                        // temporary boost adds half of the new base on top.
+                        runSpeed = Mathf.Min(runSpeed - activeSpeedBoost + asteroidType.value, 10f) + activeSpeedBoost;
                         // Example: runSpeed 5 plus value 4 gives 9; the boost adds 4.5 for 3
                         // seconds, then removes the same 4.5.
-                        StartCoroutine(TempSpeedBoost(runSpeed));
+                        StartCoroutine(TempSpeedBoost(runSpeed - activeSpeedBoost));
                         break;
                     case "pointsBoost":
                         // playerPoints is kept apart from points, and only points reaches the HUD
@@ -370,8 +371,10 @@ public class ThirdPersonController : MonoBehaviour
     IEnumerator TempSpeedBoost(float speedBoost)
     {
         runSpeed += speedBoost * 0.5f;
+        activeSpeedBoost += speedBoost * 0.5f;
         yield return new WaitForSeconds(3f);
         runSpeed -= speedBoost * 0.5f;
+        activeSpeedBoost -= speedBoost * 0.5f;
     }
 
     Transform FindNearestAlien()

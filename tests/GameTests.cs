@@ -193,9 +193,11 @@ public class GameTests
         Assert.True(alien != null);
         Program.Handle("e 65");
         Assert.Equal(5, State);
-        Assert.True(alien == null);
+        Assert.True(alien.GetComponent<AlienController>().isDead);
         Program.Handle("e 65");
         Assert.Equal(6, State);
+        Program.Handle("120");
+        Assert.True(alien == null);
     }
 
     [Fact]

@@ -14,6 +14,7 @@ namespace UnityEngine
         public static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<GameObject> destroys = new List<GameObject>();
+        internal static readonly List<(GameObject obj, float time)> timedDestroys = new List<(GameObject, float)>();
         internal static int frame;
         static readonly HashSet<MonoBehaviour> awoken = new HashSet<MonoBehaviour>();
         static readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
@@ -26,6 +27,7 @@ namespace UnityEngine
             objects.ToList().ForEach(Remove);
             coroutines.Clear();
             destroys.Clear();
+            timedDestroys.Clear();
             touching.Clear();
             SceneManager.pending = null;
             Time.time = 0;
@@ -55,6 +57,8 @@ namespace UnityEngine
             Components<Rigidbody>().Where(body => !body.isKinematic && body.useGravity).ToList().ForEach(body => body.Fall());
             Send(scripts, "LateUpdate");
             Contacts();
+            destroys.AddRange(timedDestroys.Where(due => Time.time >= due.time).Select(due => due.obj));
+            timedDestroys.RemoveAll(due => Time.time >= due.time);
             destroys.ForEach(Remove);
             destroys.Clear();
             coroutines.RemoveAll(coroutine => !coroutine.owner.alive);

@@ -87,6 +87,7 @@ namespace UnityEngine
 
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static float Min(float a, float b) => MathF.Min(a, b);
+        public static float Max(float a, float b) => MathF.Max(a, b);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
 

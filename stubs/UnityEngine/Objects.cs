@@ -69,6 +69,8 @@ namespace UnityEngine
 
         // Takes effect at the end of the frame.
         public static void Destroy(GameObject obj) => Engine.destroys.Add(obj);
+
+        public static void Destroy(GameObject obj, float t) => Engine.timedDestroys.Add((obj, Time.time + t));
     }
 
     public class GameObject : Object
@@ -178,6 +180,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) => Engine.coroutines.Remove(routine);
+
+        public void StopAllCoroutines() => Engine.coroutines.RemoveAll(coroutine => coroutine.owner == this);
     }
 
     public class Coroutine
