@@ -268,7 +268,7 @@ public class ThirdPersonController : MonoBehaviour
     {
         // Health is capped at playerMaxHealth; example 90 plus 15 gives 100.
         playerHealth = (int)Mathf.Min(playerHealth + amount, playerMaxHealth);
-        healthBar.fillAmount = (float)playerHealth / (float)playerMaxHealth;
+        healthBar.fillAmount = (float)playerHealth / playerMaxHealth;
     }
 
     /// <summary>
@@ -278,7 +278,7 @@ public class ThirdPersonController : MonoBehaviour
     public void DecreaseHealth()
     {
         playerHealth -= 5;
-        healthBar.fillAmount = (float)playerHealth / (float)playerMaxHealth;
+        healthBar.fillAmount = (float)playerHealth / playerMaxHealth;
         if (playerHealth <= 0)
         {
             menuManager.GetComponent<PostGameMenu>().PostGame(points);
@@ -344,7 +344,7 @@ public class ThirdPersonController : MonoBehaviour
                 }
                 string message = $"Collected: {asteroidType.type} (+{asteroidType.value})";
 
-                other.GetComponent<AsteroidController>().PlaySound();
+                asteroidController.PlaySound();
                 asteroidPickUp.ShowMessage(message);
                 StartCoroutine(WaitToDestroy(other.gameObject));
             }
@@ -361,7 +361,7 @@ public class ThirdPersonController : MonoBehaviour
         // Moving it away also takes it out of the player's trigger, so it cannot be collected
         // twice.
         asteroid.transform.position = new Vector3(0, 100, 0);
-        asteroid.transform.localScale = new Vector3(0, 0, 0);
+        asteroid.transform.localScale = Vector3.zero;
         yield return new WaitForSeconds(3f);
         Destroy(asteroid);
     }
